@@ -6,6 +6,7 @@ namespace FortuneKit.Diagnostics;
 public enum DiagnosticStatus
 {
     Ok,
+    Ready = Ok,
     Warning,
     Blocked
 }

@@ -2,6 +2,8 @@
  * Calls the injected diagnostics service once and maps its result to a display summary, giving the
  * AI mode's display name and a text label per line status.
  */
+using System.Linq;
+
 namespace FortuneKit.Diagnostics;
 
 public sealed class RunFirstDiagnosticsUseCase(IDiagnosticsService diagnosticsService)
